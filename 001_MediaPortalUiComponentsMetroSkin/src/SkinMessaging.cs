@@ -1,0 +1,28 @@
+using MediaPortal.Core;
+using MediaPortal.Core.Messaging;
+
+namespace MediaPortal.UiComponents.MetroSkin
+{
+    /// <summary>
+    /// Sends skin messages that BackgroundModel and OveryLayMenuModel listen for.
+    /// </summary>
+    public static class SkinMessaging
+    {
+        /// <summary>
+        /// OveryLayMenuModel subscribes with this text written out, so a new name must be changed
+        /// there too.
+        /// </summary>
+        public const string CHANNEL = "SkinMessages";
+
+        public enum MessageType
+        {
+            MetroBackgroundChanged
+        }
+
+        public static void SendSkinMessage(MessageType messageType)
+        {
+            SystemMessage message = new SystemMessage(messageType);
+            ServiceRegistration.Get<IMessageBroker>().Send(SkinMessaging.CHANNEL, message);
+        }
+    }
+}
