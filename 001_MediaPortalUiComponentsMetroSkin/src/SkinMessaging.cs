@@ -1,5 +1,5 @@
-using MediaPortal.Core;
-using MediaPortal.Core.Messaging;
+using MediaPortal.Common;
+using MediaPortal.Common.Messaging;
 
 namespace MediaPortal.UiComponents.MetroSkin
 {

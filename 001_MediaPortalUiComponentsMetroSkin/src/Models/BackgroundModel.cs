@@ -1,9 +1,9 @@
 using System;
-using MediaPortal.Core.General;
-using MediaPortal.Core.Messaging;
-using MediaPortal.Core.Settings;
-using MediaPortal.Core.Localization;
-using MediaPortal.Core;
+using MediaPortal.Common.General;
+using MediaPortal.Common.Messaging;
+using MediaPortal.Common.Settings;
+using MediaPortal.Common.Localization;
+using MediaPortal.Common;
 using MediaPortal.UI.Presentation.Models;
 using MediaPortal.UI.Presentation.DataObjects;
 using Microsoft.Win32;

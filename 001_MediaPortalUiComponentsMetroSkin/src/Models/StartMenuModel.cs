@@ -1,14 +1,14 @@
 using System;
 using MediaPortal.UI.Presentation.Models;
-using MediaPortal.Core;
+using MediaPortal.Common;
 using MediaPortal.UI.SkinEngine.SkinManagement;
-using MediaPortal.Core.Messaging;
+using MediaPortal.Common.Messaging;
 using System.Threading;
-using MediaPortal.Core.Runtime;
+using MediaPortal.Common.Runtime;
 using MediaPortal.UiComponents.SkinBase.Models;
 using MediaPortal.UI.Presentation.Screens;
 using MediaPortal.UI.Presentation.DataObjects;
-using MediaPortal.Core.General;
+using MediaPortal.Common.General;
 
 namespace MediaPortal.UiComponents.MetroSkin.Models
 {

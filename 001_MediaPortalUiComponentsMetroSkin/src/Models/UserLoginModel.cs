@@ -1,5 +1,5 @@
 using System;
-using MediaPortal.Core.General;
+using MediaPortal.Common.General;
 using MediaPortal.UI.Presentation.Models;
 
 namespace MediaPortal.UiComponents.MetroSkin.Models

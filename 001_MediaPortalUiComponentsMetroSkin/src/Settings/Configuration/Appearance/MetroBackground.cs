@@ -1,5 +1,5 @@
-using MediaPortal.Core.Configuration.ConfigurationClasses;
-using MediaPortal.Core.Configuration;
+using MediaPortal.Common.Configuration.ConfigurationClasses;
+using MediaPortal.Common.Configuration;
 using MediaPortal.UiComponents.MetroSkin.Settings;
 
 namespace MediaPortal.UiComponents.MetroSkin.Settings.Configuration.Appearance
