@@ -143,13 +143,14 @@ namespace MediaPortal.Common.Settings
   [AttributeUsage(AttributeTargets.Property)]
   public class SettingAttribute : Attribute
   {
+    /// <summary>
+    /// There is one user here, so the scope makes no difference.
+    /// </summary>
     public SettingAttribute(SettingScope settingScope, object defaultValue)
     {
-      SettingScope = settingScope;
       DefaultValue = defaultValue;
     }
 
-    public SettingScope SettingScope { get; private set; }
     public object DefaultValue { get; private set; }
   }
 

@@ -11,6 +11,7 @@ using MediaPortal.Common.Messaging;
 using MediaPortal.UI.Presentation.Actions;
 using MediaPortal.UI.Presentation.Models;
 using MediaPortal.UI.Presentation.Screens;
+using MediaPortal.UI.Presentation.Workflow;
 using MediaPortal.UI.SkinEngine.SkinManagement;
 
 namespace MediaPortal.UI.Presentation.DataObjects
@@ -59,14 +60,14 @@ namespace MediaPortal.UI.Presentation.Models
   public interface IWorkflowModel
   {
     Guid ModelId { get; }
-    bool CanEnterState(Workflow.NavigationContext oldContext, Workflow.NavigationContext newContext);
-    void EnterModelContext(Workflow.NavigationContext oldContext, Workflow.NavigationContext newContext);
-    void ExitModelContext(Workflow.NavigationContext oldContext, Workflow.NavigationContext newContext);
-    void ChangeModelContext(Workflow.NavigationContext oldContext, Workflow.NavigationContext newContext, bool push);
-    void Deactivate(Workflow.NavigationContext oldContext, Workflow.NavigationContext newContext);
-    void Reactivate(Workflow.NavigationContext oldContext, Workflow.NavigationContext newContext);
-    void UpdateMenuActions(Workflow.NavigationContext context, IDictionary<Guid, WorkflowAction> actions);
-    ScreenUpdateMode UpdateScreen(Workflow.NavigationContext context, ref string screen);
+    bool CanEnterState(NavigationContext oldContext, NavigationContext newContext);
+    void EnterModelContext(NavigationContext oldContext, NavigationContext newContext);
+    void ExitModelContext(NavigationContext oldContext, NavigationContext newContext);
+    void ChangeModelContext(NavigationContext oldContext, NavigationContext newContext, bool push);
+    void Deactivate(NavigationContext oldContext, NavigationContext newContext);
+    void Reactivate(NavigationContext oldContext, NavigationContext newContext);
+    void UpdateMenuActions(NavigationContext context, IDictionary<Guid, WorkflowAction> actions);
+    ScreenUpdateMode UpdateScreen(NavigationContext context, ref string screen);
   }
 
   public class BaseMessageControlledModel
@@ -103,7 +104,7 @@ namespace MediaPortal.UI.Presentation.Actions
 
     public void Execute()
     {
-      ServiceRegistration.Get<Workflow.IWorkflowManager>().NavigatePush(TargetStateId);
+      ServiceRegistration.Get<IWorkflowManager>().NavigatePush(TargetStateId);
     }
   }
 }
