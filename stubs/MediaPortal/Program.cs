@@ -22,6 +22,7 @@ using MediaPortal.UI.Presentation.DataObjects;
 using MediaPortal.UI.Presentation.Screens;
 using MediaPortal.UI.Presentation.Workflow;
 using MediaPortal.UI.SkinEngine.SkinManagement;
+using MediaPortal.UI.SkinEngine.SpecialElements.Controls;
 
 namespace MediaPortal
 {
@@ -210,7 +211,7 @@ namespace MediaPortal
       string text = match.Groups[5].Value;
       PropertyInfo property = model.GetType().GetProperty(member);
       if (match.Groups[3].Success)
-        ((ItemsList)property.GetValue(model))[int.Parse(match.Groups[3].Value)].Execute();
+        ListItemOf(match.Groups[1].Value, member, match.Groups[3].Value).Execute();
       else if (match.Groups[4].Success)
         property.SetValue(model, Convert.ChangeType(text, property.PropertyType, CultureInfo.InvariantCulture));
       else if (property != null && text.Length == 0)
@@ -231,10 +232,15 @@ namespace MediaPortal
     private static object Argument(string text, Type type)
     {
       Match item = Regex.Match(text, @"^(\w+)\.(\w+)\[(\d+)\]$");
-      if (!item.Success)
-        return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
-      object model = GetModel(_modelIds[item.Groups[1].Value]);
-      return ((ItemsList)model.GetType().GetProperty(item.Groups[2].Value).GetValue(model))[int.Parse(item.Groups[3].Value)];
+      return item.Success
+          ? ListItemOf(item.Groups[1].Value, item.Groups[2].Value, item.Groups[3].Value)
+          : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+    }
+
+    private static ListItem ListItemOf(string modelName, string listName, string index)
+    {
+      object model = GetModel(_modelIds[modelName]);
+      return ((ItemsList)model.GetType().GetProperty(listName).GetValue(model))[int.Parse(index)];
     }
 
     private static void Print(object value)
@@ -268,11 +274,8 @@ namespace MediaPortal
 
     private static void PrintState()
     {
-      List<string> states = new List<string>();
-      for (NavigationContext context = ServiceRegistration.Get<IWorkflowManager>().CurrentNavigationContext; context != null; context = context.Predecessor)
-        states.Insert(0, LocalizationHelper.Translate(context.WorkflowState.DisplayLabel));
       ScreenManager screenManager = (ScreenManager)ServiceRegistration.Get<IScreenManager>();
-      Console.WriteLine("Stack: " + string.Join(" > ", states));
+      Console.WriteLine("Stack: " + string.Join(" > ", new WorkflowNavigationBar().NavigationItems.Select(item => LocalizationHelper.Translate(item.Label("Name", "")))));
       Console.WriteLine("Screen: " + screenManager.CurrentScreen);
       Console.WriteLine("Dialogs: " + string.Join(" | ", screenManager.Dialogs));
     }
