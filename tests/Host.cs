@@ -20,6 +20,7 @@ namespace Tests
     {
       if (Directory.Exists(Path.Combine(HostFolder, "Config")))
         Directory.Delete(Path.Combine(HostFolder, "Config"), true);
+      Directory.SetCurrentDirectory(HostFolder);
     }
 
     /// <summary>
@@ -41,7 +42,6 @@ namespace Tests
 
     protected static string Capture(Action action)
     {
-      Directory.SetCurrentDirectory(HostFolder);
       StringWriter text = new StringWriter();
       TextWriter output = TextWriter.Synchronized(text);
       TextWriter standardOutput = Console.Out;

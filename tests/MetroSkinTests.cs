@@ -23,6 +23,18 @@ namespace Tests
         Assert.Matches(@"^\[\d\] Name=(" + Regex.Escape(HostFolder) + @".*SolidColors.*), TileImgUri=\1$", swatch);
       Assert.Equal("defaultBackground.jpg", output[2].Trim());
       Assert.Equal(Regex.Match(swatches[1], "Name=(.*),").Groups[1].Value, output[4].Trim());
+
+      // The swatches are found from the plug-in's folder, not from the working folder.
+      Capture(Program.Start);
+      Directory.SetCurrentDirectory(Path.GetTempPath());
+      try
+      {
+        Assert.Equal(swatches, Lines(Capture(() => Program.Execute("BackgroundModel.BackGroundColors"))));
+      }
+      finally
+      {
+        Capture(Program.Quit);
+      }
     }
 
     [Fact]
@@ -88,11 +100,13 @@ namespace Tests
     [Fact]
     public void HomeNavGoesBackHomeAndSettingsNavOpensTheSettings()
     {
-      string[] output = Session("StartMenuModel.MenuItems[1]", "MyTestPlugin.PushButtonFunction", "OveryLayMenuModel.HomeNav", "state",
-          "OveryLayMenuModel.SettingsNav", "state");
-      Assert.Contains("MyTestPlugin:ExitModelContext:", output[3]);
-      Assert.Contains("Stack: Home", Lines(output[4]));
-      Assert.Contains("Stack: Home > Settings", Lines(output[6]));
+      // The overlay is first used where the menu has no "Settings" item: SettingsNav does nothing.
+      string[] output = Session("StartMenuModel.MenuItems[1]", "MyTestPlugin.PushButtonFunction", "OveryLayMenuModel.SettingsNav",
+          "OveryLayMenuModel.HomeNav", "state", "OveryLayMenuModel.SettingsNav", "state");
+      Assert.DoesNotContain("Error", output[3]);
+      Assert.Contains("MyTestPlugin:ExitModelContext:", output[4]);
+      Assert.Contains("Stack: Home", Lines(output[5]));
+      Assert.Contains("Stack: Home > Settings", Lines(output[7]));
     }
 
     [Fact]

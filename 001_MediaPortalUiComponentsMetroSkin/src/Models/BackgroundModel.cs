@@ -25,10 +25,10 @@ namespace MediaPortal.UiComponents.MetroSkin.Models
 
         protected const string MODEL_ID_STR = "3BF78CB4-A580-4181-9F03-C10C2E1456FD";
         /// <summary>
-        /// Appended to the process's current directory, which has no trailing separator, hence the
-        /// leading backslash.
+        /// Appended to the plug-in's own folder, which has no trailing separator, hence the leading
+        /// backslash.
         /// </summary>
-        protected const string solidcolorrelativepath = @"\Plugins\MetroSkin\Skin\MetroSkin\images\SolidColors";
+        protected const string solidcolorrelativepath = @"\Skin\MetroSkin\images\SolidColors";
         protected AbstractProperty _currentbackgrounduri = new WProperty(typeof(string), string.Empty);
 
         private ItemsList _backgroundcolors;
@@ -78,7 +78,7 @@ namespace MediaPortal.UiComponents.MetroSkin.Models
 
         protected void Init()
         {
-            _backgroundcolorspath = Directory.GetCurrentDirectory() + solidcolorrelativepath;
+            _backgroundcolorspath = Path.GetDirectoryName(typeof(BackgroundModel).Assembly.Location) + solidcolorrelativepath;
             // Directory.GetFiles throws if the folder is missing, which makes this constructor
             // fail.
             GetAvaiableColors(_backgroundcolorspath);

@@ -199,11 +199,13 @@ namespace MediaPortal.UiComponents.MetroSkin.Models
         }
 
         /// <summary>
-        /// Depends on SetTileImages having found a menu item labelled exactly "Settings".
+        /// Runs the menu item labelled exactly "Settings" that SetTileImages found; does nothing if
+        /// there is none.
         /// </summary>
         public void SettingsNav()
         {
-            m_settingsnav.Execute();
+            if (m_settingsnav != null)
+                m_settingsnav.Execute();
         }
 
         #endregion
