@@ -68,7 +68,7 @@ namespace MyTestPlugin.Models
       protected readonly AbstractProperty _inputTextBoxProperty;
       protected readonly AbstractProperty _displayLengthProperty;
       //One instance of the class
-      private static MyTestPlugin _instance = new MyTestPlugin();
+      private static MyTestPlugin _instance;
       /// <summary>
       /// The shown code never locks on this object.
       /// </summary>
@@ -486,16 +486,17 @@ namespace MyTestPlugin.Models
               mylogger.Debug(myString);
               MessageFunction(myString);
             }
-            // Skipped when an exception is thrown, so a failure after Init leaves the provider
-            // initialised.
-            dataProvider.DeInit();
-              
           }
           catch (Exception ex)
           {
             // The message is logged twice, through the cached logger and through a fresh lookup.
             mylogger.Error("Error in getting data from tv server - exception is:" + ex.Message);
             ServiceRegistration.Get<ILogger>().Error(ex.Message);
+          }
+          finally
+          {
+            // Runs after an exception too, so the provider is always released.
+            dataProvider.DeInit();
           }
         }
       }
@@ -796,14 +797,16 @@ namespace MyTestPlugin.Models
               mylogger.Debug(myString);
               MessageFunction(myString);
             }
-            // Skipped when an exception is thrown, just as in MenuItemSelected.
-            dataProvider.DeInit();
-              
           }
           catch (Exception ex)
           {
             mylogger.Error("Error in getting data from tv server - exception is:" + ex.Message);
             ServiceRegistration.Get<ILogger>().Error(ex.Message);
+          }
+          finally
+          {
+            // Runs after an exception too, just as in MenuItemSelected.
+            dataProvider.DeInit();
           }
         }
       }
