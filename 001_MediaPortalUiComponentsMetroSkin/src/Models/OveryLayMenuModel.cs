@@ -194,8 +194,8 @@ namespace MediaPortal.UiComponents.MetroSkin.Models
 
         public void HomeNav()
         {
-            WorkflowNavigationBar m_currentworkflow = new WorkflowNavigationBar();
-            m_currentworkflow.NavigationItems[0].Execute();            
+            WorkflowNavigationBar navigationBar = new WorkflowNavigationBar();
+            navigationBar.NavigationItems[0].Execute();            
         }
 
         /// <summary>

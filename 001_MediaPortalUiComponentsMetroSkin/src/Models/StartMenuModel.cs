@@ -70,11 +70,9 @@ namespace MediaPortal.UiComponents.MetroSkin.Models
         public void SetTileImages()
         {
             String name;
-            ListItem listitem;
 
-            foreach (var item in MenuItems)
+            foreach (ListItem listitem in MenuItems)
             {
-                listitem = item;                
                 // An item without a Name label gives "", so the lookup becomes images\.jpg.
                 name = listitem.Label("Name", "").ToString();
 
