@@ -8,10 +8,6 @@ namespace MediaPortal.UiComponents.MetroSkin
     /// </summary>
     public static class SkinMessaging
     {
-        /// <summary>
-        /// OveryLayMenuModel subscribes with this text written out, so a new name must be changed
-        /// there too.
-        /// </summary>
         public const string CHANNEL = "SkinMessages";
 
         public enum MessageType

@@ -124,13 +124,13 @@ namespace MediaPortal.UiComponents.MetroSkin.Models
         /// </summary>
         private void SubscribeToMessages()
         {
-            _messageQueue.SubscribeToMessageChannel("SkinMessages");
+            _messageQueue.SubscribeToMessageChannel(SkinMessaging.CHANNEL);
             _messageQueue.MessageReceived += new MessageReceivedHandler(OnMessageReceived);
         }
 
         private void OnMessageReceived(AsynchronousMessageQueue queue, SystemMessage message)
         {
-            if (message.ChannelName == "SkinMessages")
+            if (message.ChannelName == SkinMessaging.CHANNEL)
             {
             }
         }

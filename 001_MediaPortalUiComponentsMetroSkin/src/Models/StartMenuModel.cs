@@ -37,7 +37,7 @@ namespace MediaPortal.UiComponents.MetroSkin.Models
 
         public void SubscribeToMessages()
         {
-            _messageQueue.SubscribeToMessageChannel("Menu");
+            _messageQueue.SubscribeToMessageChannel(MenuModelMessaging.CHANNEL);
             _messageQueue.MessageReceived += new MessageReceivedHandler(OnMessageReceived);
             _messageQueue.ThreadPriority = ThreadPriority.BelowNormal;
         }
@@ -50,7 +50,7 @@ namespace MediaPortal.UiComponents.MetroSkin.Models
             if (!isRunning)
                 return;
 
-            if (message.ChannelName == "Menu")
+            if (message.ChannelName == MenuModelMessaging.CHANNEL)
             {
                 if ((MenuModelMessaging.MessageType)message.MessageType == MenuModelMessaging.MessageType.MenuItemsReloaded)
                     SetTileImages();

@@ -321,7 +321,7 @@ namespace MyTestPlugin.Models
         {
           // Assumes system messages carry a "NewState" entry; a missing key throws inside the
           // handler.
-          mylogger.Debug("MyTestPlugin:OnMessageReceived()  New system message=" + message.MessageData["NewState"].ToString());
+          mylogger.Debug("MyTestPlugin:OnMessageReceived()  New system message=" + message.MessageData[SystemMessaging.NEW_STATE].ToString());
         }
         else if (message.ChannelName == "NotificationService")
         {

@@ -38,7 +38,7 @@ namespace MyTestPlugin.Models
     {
       _messageQueue.SubscribeToMessageChannel(WorkflowManagerMessaging.CHANNEL);
       _messageQueue.SubscribeToMessageChannel(SystemMessaging.CHANNEL);
-      _messageQueue.SubscribeToMessageChannel("MyTestPluginMessages");
+      _messageQueue.SubscribeToMessageChannel(MyTestPluginMessaging.CHANNEL);
       _messageQueue.SubscribeToMessageChannel("NotificationService");
       // Attached after the subscriptions; messages are delivered through this handler, and none
       // are handled until it is attached.
@@ -72,7 +72,7 @@ namespace MyTestPlugin.Models
           mylogger.Debug("MyTestPluginMessageModel :ShuttingDown hurry to save your data");
         }      
       }
-      else if (message.ChannelName == "MyTestPluginMessages")
+      else if (message.ChannelName == MyTestPluginMessaging.CHANNEL)
       {
         mylogger.Debug("MyTestPluginMessageModel :MyTestPluginMessaging received");
       }
