@@ -578,8 +578,7 @@ namespace MyTestPlugin.Models
         MyTestPluginSettings mypluginsettings = ServiceRegistration.Get<ISettingsManager>().Load<MyTestPluginSettings>();
         
         // The resource key is the format and the stored string is the argument.
-        string myconfigsettingstring = MediaPortal.Common.Localization.LocalizationHelper.Translate(CONFIG_MYSETTING_STRING_RESOURCE, mypluginsettings.MySetting_String);
-        Config_MySetting_String = myconfigsettingstring;
+        Config_MySetting_String = MediaPortal.Common.Localization.LocalizationHelper.Translate(CONFIG_MYSETTING_STRING_RESOURCE, mypluginsettings.MySetting_String);
         Config_MySetting_Key = MediaPortal.Common.Localization.LocalizationHelper.Translate(CONFIG_MYSETTING_KEY_RESOURCE);
       }
 

@@ -6,7 +6,6 @@ using MediaPortal.Common.Runtime;
 using MediaPortal.UI.Presentation.Models;
 using MediaPortal.UI.Presentation.Screens;
 using MediaPortal.UI.Presentation.Workflow;
-using System.Collections.Generic;
 using System.Threading;
 
 namespace MyTestPlugin.Models
@@ -67,7 +66,7 @@ namespace MyTestPlugin.Models
         // Assumes every SystemMessaging message carries a dictionary with a NEW_STATE entry; a
         // message without it throws here. States are compared by their string form, so only
         // ShuttingDown triggers the log line.
-        if (((IDictionary<string, object>)message.MessageData)[SystemMessaging.NEW_STATE].ToString() == SystemState.ShuttingDown.ToString())
+        if (message.MessageData[SystemMessaging.NEW_STATE].ToString() == SystemState.ShuttingDown.ToString())
         {
           mylogger.Debug("MyTestPluginMessageModel :ShuttingDown hurry to save your data");
         }      
@@ -79,7 +78,7 @@ namespace MyTestPlugin.Models
       else if (message.ChannelName == "NotificationService")
       {
         // Expects a dictionary with a "Notification" entry; a missing key or null value throws.
-        mylogger.Debug("MyTestPluginMessageModel :NotificationServiceMessaging received = " + ((IDictionary<string, object>)message.MessageData)["Notification"].ToString());
+        mylogger.Debug("MyTestPluginMessageModel :NotificationServiceMessaging received = " + message.MessageData["Notification"].ToString());
       }
 
     }
